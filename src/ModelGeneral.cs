@@ -9,10 +9,11 @@ namespace RhinoPersonObject
     {
         /// <summary>
         /// Connects through the EF metadata resources named ModelGeneral, so the entity model comes
-        /// from those mapping files rather than from these classes.
+        /// from those mapping files rather than from these classes. The connection string is the
+        /// generalConnection setting.
         /// </summary>
         public generalEntities()
-            : base("metadata = res://*/ModelGeneral.csdl|res://*/ModelGeneral.ssdl|res://*/ModelGeneral.msl;provider=System.Data.SqlClient;provider connection string='data source=203.0.113.10;initial catalog=general;user id=dbreader;password=<password>;MultipleActiveResultSets=True;App=EntityFramework'")
+            : base(Properties.Settings.Default.generalConnection)
         {
         }
     

@@ -12,6 +12,7 @@ using DudeLicense;
 using QLicense;
 using RhinoPersonObject.Logic.Handlers;
 using RhinoPersonObject.View.Forms;
+using Environment = System.Environment;
 
 namespace RhinoPersonObject
 {
@@ -21,6 +22,7 @@ namespace RhinoPersonObject
         {
             Instance = this;
             RhinoApp.Idle += OnIdle;
+            RhinoDoc.EndOpenDocument += OnEndOpenDocument;
         }
 
         protected override LoadReturnCode OnLoad(ref string errorMessage)
@@ -109,8 +111,6 @@ namespace RhinoPersonObject
                     }
                 }
             }
-
-            RhinoApp.Idle += OnIdle;
 
             Command.BeginCommand += csEventHandler.onBeginCommand;
             Command.EndCommand += csEventHandler.onEndCommand;
