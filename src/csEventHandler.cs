@@ -270,8 +270,7 @@ namespace RhinoPersonObject
 
                 // Undo replaces every object of the group one by one. ProcessedGroups lets only
                 // the first replacement shift that group's cache, so the cache is not moved once
-                // per object. Nothing shown ever removes entries, so each group is shifted at most
-                // once for the life of the set.
+                // per object. onEndCommand empties the set, so each Undo shifts a group once.
                 if (groupId == -1 || ProcessedGroups.Contains(groupId)) return;
 
                 BoundingBox oldBoundingBox = oldObj.Geometry.GetBoundingBox(true);
@@ -389,6 +388,7 @@ namespace RhinoPersonObject
                 if (rhobj?.Attributes.GetUserString("allBody") == "true")
                 {
                     RhinoApp.WriteLine("Can not copy Use NDudeCreateMethod");
+                    groupId = rhobj.Attributes.GetGroupList().FirstOrDefault();
                     dragFlag = true;
                     RhinoDoc.AddRhinoObject += onAdd;
                 }
@@ -466,6 +466,7 @@ namespace RhinoPersonObject
             rotateSelect = false;
             dragFlag = false;
             PersonSitCommand.onReplaceFlag = false;
+            ProcessedGroups.Clear();
         }
 
         /// <summary>
