@@ -92,29 +92,37 @@ namespace RhinoPersonObject.Tests
         }
 
         [Fact]
-        public void PickingAKneeSwingsThatLegAboutTheHipToTheTypedPoint()
+        public void PickingAKneeSwingsThatLegAboutTheHipByTheAngleToTheTypedPoint()
         {
             RhinoDoc doc = StartBehindGate();
             Figure.Store();
             int group = Figure.Place(Point3d.Origin);
             OpenMenu();
-            var before = doc.Objects.ToDictionary(o => o.Id, Center);
 
-            Console.SetIn(new StringReader("0,6,10"));
-            Part(group, "leftKnee").Select(true);
-
-            var swing = Transform.Rotation(Math.PI / 2, Vector3d.XAxis, new Point3d(0, 1, 10));
-            string[] leg = { "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot" };
-            Assert.Equal(before.Count, doc.Objects.Count());
-            foreach (RhinoObject obj in doc.Objects)
-            {
-                bool inLeg = leg.Any(marker => obj.Attributes.GetUserString(marker) == "true");
-                AssertNear(inLeg ? swing * before[obj.Id] : before[obj.Id], Center(obj));
-            }
+            AssertSwing(group, "leftKnee", "0,6,10", Transform.Rotation(Math.PI / 2, Vector3d.XAxis, new Point3d(0, 1, 10)),
+                "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot");
+            csEventHandler.xFlag = true;
+            AssertSwing(group, "rightKnee", "5,-1,10", Transform.Rotation(Math.PI / 2, Vector3d.YAxis, new Point3d(0, -1, 10)),
+                "rightQuad", "rightKnee", "rightKaval", "rightLegAnkle", "rightFoot");
+            AssertSwing(group, "leftKnee", "", Transform.Identity);
 
             Console.SetIn(new StringReader("0,6,10"));
             Part(group, "neck").Select(true);
             Assert.Equal("0,6,10", Console.In.ReadLine());
+        }
+
+        private static void AssertSwing(int group, string picked, string typed, Transform swing, params string[] limb)
+        {
+            var before = Doc.Objects.ToDictionary(o => o.Id, Center);
+            Doc.Objects.UnselectAll();
+            Console.SetIn(new StringReader(typed));
+            Part(group, picked).Select(true);
+            Assert.Equal(before.Count, Doc.Objects.Count());
+            foreach (RhinoObject obj in Doc.Objects)
+            {
+                bool turned = limb.Any(marker => obj.Attributes.GetUserString(marker) == "true");
+                AssertNear(turned ? swing * before[obj.Id] : before[obj.Id], Center(obj));
+            }
         }
 
         [Fact]
