@@ -112,10 +112,15 @@ namespace RhinoPersonObject
                 }
             }
 
+            Command.BeginCommand -= csEventHandler.onBeginCommand;
             Command.BeginCommand += csEventHandler.onBeginCommand;
+            Command.EndCommand -= csEventHandler.onEndCommand;
             Command.EndCommand += csEventHandler.onEndCommand;
+            RhinoDoc.SelectObjects -= csEventHandler.onSelect;
             RhinoDoc.SelectObjects += csEventHandler.onSelect;
+            RhinoDoc.ReplaceRhinoObject -= csEventHandler.OnReplaceRhinoObject;
             RhinoDoc.ReplaceRhinoObject += csEventHandler.OnReplaceRhinoObject;
+            RhinoDoc.BeforeTransformObjects -= csEventHandler.onRotate;
             RhinoDoc.BeforeTransformObjects += csEventHandler.onRotate;
 
             RhinoApp.Idle -= OnIdle;

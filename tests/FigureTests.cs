@@ -15,7 +15,7 @@ namespace RhinoPersonObject.Tests
     public class FigureTests
     {
         [Fact]
-        public void IdleWithAnActiveLicenceRowHooksTheHandlersAndAnOpenedDocumentHooksThemAgain()
+        public void IdleWithAnActiveLicenceRowHooksTheHandlersAndAnOpenedDocumentHooksThemAgainOnce()
         {
             RhinoDoc doc = FreshStart();
             string licence = "licence-" + Guid.NewGuid();
@@ -31,14 +31,17 @@ namespace RhinoPersonObject.Tests
             Assert.True(undoing);
 
             FreshStart();
-            var plugIn = new RhinoPersonObjectPlugin();
+            new RhinoPersonObjectPlugin();
+            RhinoDoc.Open();
             RhinoApp.RaiseIdle();
-            Command.BeginCommand -= csEventHandler.onBeginCommand;
+            RhinoDoc.BeforeTransformObjects -= csEventHandler.onRotate;
             doc = RhinoDoc.Open();
             RhinoApp.RaiseIdle();
-            undoing = false;
-            RhinoApp.RunBuiltInCommand(doc, "Undo", () => undoing = csEventHandler.undoOnReplaceFlag);
-            Assert.True(undoing);
+            Figure.Store();
+            int group = Figure.Place(Point3d.Origin);
+            RhinoApp.RunBuiltInCommand(doc, "Rotate", () => doc.TransformObjects(doc.Groups.GroupMembers(group).Select(o => o.Id),
+                Transform.Rotation(Math.PI / 2, Vector3d.ZAxis, Point3d.Origin)));
+            Assert.All(doc.Groups.GroupMembers(group), m => AssertNear(new Point3d(0, 1, 0), Axis(m, "xAxis")));
         }
 
         [Fact]
@@ -92,7 +95,7 @@ namespace RhinoPersonObject.Tests
         }
 
         [Fact]
-        public void PickingAKneeSwingsThatLegAboutTheHipByTheAngleToTheTypedPoint()
+        public void PickingAKneeSwingsThatLegAboutTheHipTowardTheTypedPoint()
         {
             RhinoDoc doc = StartBehindGate();
             Figure.Store();
@@ -102,7 +105,7 @@ namespace RhinoPersonObject.Tests
             AssertSwing(group, "leftKnee", "0,6,10", Transform.Rotation(Math.PI / 2, Vector3d.XAxis, new Point3d(0, 1, 10)),
                 "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot");
             csEventHandler.xFlag = true;
-            AssertSwing(group, "rightKnee", "5,-1,10", Transform.Rotation(Math.PI / 2, Vector3d.YAxis, new Point3d(0, -1, 10)),
+            AssertSwing(group, "rightKnee", "5,-1,10", Transform.Rotation(-Math.PI / 2, Vector3d.YAxis, new Point3d(0, -1, 10)),
                 "rightQuad", "rightKnee", "rightKaval", "rightLegAnkle", "rightFoot");
             AssertSwing(group, "leftKnee", "", Transform.Identity);
 

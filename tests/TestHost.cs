@@ -136,15 +136,15 @@ namespace RhinoPersonObject.Tests
     /// <summary>
     /// A small standing figure, stored as the NDudeCreate command reads it: a BinaryFormatter
     /// Dictionary of part geometry and attributes, each part a box whose user strings name it.
-    /// Feet on z = 0 around the floor midpoint (0, 0, 0); the left leg at y = 1, the right at y = -1.
+    /// Feet on z = 0 around the floor midpoint (0, 0, 0), each carrying its floor marker; the left
+    /// leg at y = 1, the right at y = -1.
     /// </summary>
     internal static class Figure
     {
         internal static readonly (string Marker, double X, double Y, double Z)[] Parts =
         {
-            ("leftFloor", 0, 1, 0), ("rightFloor", 0, -1, 0),
+            ("leftFoot leftFloor", 0, 1, 0), ("rightFoot rightFloor", 0, -1, 0),
             ("leftLegAnkle", 0, 1, 1), ("rightLegAnkle", 0, -1, 1),
-            ("leftFoot", 0.5, 1, 0.5), ("rightFoot", 0.5, -1, 0.5),
             ("leftKaval", 0, 1, 3), ("rightKaval", 0, -1, 3),
             ("leftKnee", 0, 1, 5), ("rightKnee", 0, -1, 5),
             ("leftQuad", 0, 1, 7.5), ("rightQuad", 0, -1, 7.5),
@@ -160,7 +160,7 @@ namespace RhinoPersonObject.Tests
             {
                 var center = new Point3d(part.X, part.Y, part.Z);
                 var attributes = new ObjectAttributes();
-                foreach (var (key, value) in new[] { (part.Marker, "true"), ("allBody", "true"), ("sitInfo", "0"), ("xAxis", "1;0;0"), ("yAxis", "0;1;0"), ("zAxis", "0;0;1") })
+                foreach (var (key, value) in part.Marker.Split(' ').Select(marker => (marker, "true")).Concat(new[] { ("allBody", "true"), ("sitInfo", "0"), ("xAxis", "1;0;0"), ("yAxis", "0;1;0"), ("zAxis", "0;0;1") }))
                 {
                     attributes.SetUserString(key, value);
                 }
