@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Rhino;
 using Rhino.Commands;
@@ -16,9 +17,28 @@ namespace RhinoPersonObject
     {
         public override string EnglishName => "NDudeCreate";
 
+        /// <summary>
+        /// Lets the stored bytes create only the figure: its dictionary and Rhino's geometry and
+        /// object attributes. Any other type is refused before it is created.
+        /// </summary>
+        private class FigureBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == typeof(Dictionary<GeometryBase, ObjectAttributes>) || type == typeof(KeyValuePair<GeometryBase, ObjectAttributes>)
+                    || type == typeof(KeyValuePair<GeometryBase, ObjectAttributes>[]) || type == EqualityComparer<GeometryBase>.Default.GetType()
+                    || type == typeof(ObjectAttributes) || typeof(GeometryBase).IsAssignableFrom(type))
+                {
+                    return type;
+                }
+                throw new SerializationException("The stored figure holds a type it may not: " + typeName);
+            }
+        }
+
         public static object DeserializeFromBytes(byte[] bytes)
         {
-            var formatter = new BinaryFormatter();
+            var formatter = new BinaryFormatter { Binder = new FigureBinder() };
             using (var stream = new MemoryStream(bytes))
             {
                 return formatter.Deserialize(stream);
@@ -41,8 +61,8 @@ namespace RhinoPersonObject
             var p1 = getPoint.Point();
 
             // The stored figure is deserialized only once per session and kept in a static field
-            // shared by all runs of the command. If the bytes do not hold this dictionary type,
-            // the cast gives null and the copy below throws.
+            // shared by all runs of the command. If the bytes hold any other type, FigureBinder
+            // refuses it and Deserialize throws.
             if (cachedDict == null)
             {
                 byte[] dicSerialized = Repos.repoSerialized.getObjectData();

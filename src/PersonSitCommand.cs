@@ -92,8 +92,12 @@ namespace RhinoPersonObject
             }
 
             // The stored axes must each hold three values separated by semicolons; commas are
-            // turned into points so text written with a comma decimal separator still parses, and
-            // a missing or shorter string throws.
+            // turned into points so text written with a comma decimal separator still parses. A
+            // group without axis strings fails the command; a shorter string throws.
+            if (xP == "" || yP == "" || zP == "")
+            {
+                return Result.Failure;
+            }
             string[] xsplitP = xP.Split(';'); //xAxis "0.91;0.23;-0.31"
             double xP1 = double.Parse(xsplitP[0].Replace(',', '.'), CultureInfo.InvariantCulture);
             double xP2 = double.Parse(xsplitP[1].Replace(',', '.'), CultureInfo.InvariantCulture);

@@ -67,8 +67,9 @@ namespace RhinoPersonObject
         private void Drawable_MouseMove(object sender, MouseEventArgs e)
         {
             PointF mousePosition = e.Location;
+            int lastSector = hoveredSector;
             hoveredSector = GetSectorUnderMouse(mousePosition);
-            if (hoveredSector != -1)
+            if (hoveredSector != -1 || lastSector != -1)
             {
                 drawable.Invalidate();
             }

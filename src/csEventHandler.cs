@@ -452,8 +452,8 @@ namespace RhinoPersonObject
 
 
         /// <summary>
-        /// Clears every per-command flag when any command ends, so a guard set for one command does
-        /// not leak into the next. It runs after the command's replace and transform events, which
+        /// Clears every per-command flag and unhooks onAdd when any command ends, so a guard set for
+        /// one command does not leak into the next. It runs after the command's replace and transform events, which
         /// is why those events can still see the flags.
         /// </summary>
         internal static void onEndCommand(object sender, CommandEventArgs e)
@@ -467,6 +467,7 @@ namespace RhinoPersonObject
             dragFlag = false;
             PersonSitCommand.onReplaceFlag = false;
             ProcessedGroups.Clear();
+            RhinoDoc.AddRhinoObject -= onAdd;
         }
 
         /// <summary>
@@ -478,7 +479,7 @@ namespace RhinoPersonObject
         /// </summary>
         internal static void onSelect(object sender, RhinoObjectSelectionEventArgs e)
         {
-            // Unhooks the paste handler left on by Paste or Alt+Drag, so objects added here (the
+            // Unhooks the paste handler hooked by Paste or Alt+Drag, so objects added here (the
             // guide circles) are not treated as pasted figures.
             RhinoDoc.AddRhinoObject -= onAdd;
 
@@ -1044,9 +1045,9 @@ namespace RhinoPersonObject
                     contrainCircle = arcYZ;
                 }
                
-                // Adds the handler again on every selection, and the static GetPoint is reused.
-                // Each swing adds one more subscription, so later drags run the preview that many
-                // times.
+                // The static GetPoint is reused by every swing, so the handler is unhooked before
+                // it is hooked and the preview runs once per redraw.
+                gp.DynamicDraw -= Gp_DynamicDraw;
                 gp.DynamicDraw += Gp_DynamicDraw;
                 gp.SetBasePoint(location, false);
                 if (contrainCircle.IsValid)
@@ -1168,7 +1169,7 @@ namespace RhinoPersonObject
             }
             else
             {
-                axis = xzPlane.YAxis;
+                axis = yzPlane.ZAxis;
                 color = System.Drawing.Color.Green;
                 gp.Constrain(arcYZ.ToNurbsCurve(), false);
             }

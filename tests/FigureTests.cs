@@ -1,11 +1,15 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Rhino;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Geometry;
+using Rhino.Input.Custom;
 using RhinoPersonObject.SampleCsRectangleGrips;
 using Xunit;
 using static RhinoPersonObject.Tests.TestHost;
@@ -48,6 +52,8 @@ namespace RhinoPersonObject.Tests
         public void NDudeCreatePlacesTheStoredFigureOnTheTypedPoint()
         {
             RhinoDoc doc = StartBehindGate();
+            Figure.Store(new List<string> { "not a figure" });
+            Assert.Throws<SerializationException>(() => Run("NDudeCreate", "0,0,0"));
             Figure.Store();
 
             int group = Figure.Place(new Point3d(5, 5, 0));
@@ -107,6 +113,13 @@ namespace RhinoPersonObject.Tests
             csEventHandler.xFlag = true;
             AssertSwing(group, "rightKnee", "5,-1,10", Transform.Rotation(-Math.PI / 2, Vector3d.YAxis, new Point3d(0, -1, 10)),
                 "rightQuad", "rightKnee", "rightKaval", "rightLegAnkle", "rightFoot");
+            var hip = new Point3d(0, 1, 10);
+            AssertSwing(group, "leftKnee", Typed(hip + 5 * new Vector3d(Math.Sqrt(0.5), Math.Sqrt(0.5), 0)), Transform.Rotation(-Math.PI / 4, Vector3d.ZAxis, hip),
+                "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot");
+            csEventHandler.xFlag = false;
+            AssertSwing(group, "leftKnee", "0,6,10", Transform.Rotation(Math.PI / 4, Vector3d.ZAxis, hip),
+                "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot");
+            Assert.Single(((Delegate)typeof(GetPoint).GetField("DynamicDraw", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(csEventHandler.gp)).GetInvocationList());
             AssertSwing(group, "leftKnee", "", Transform.Identity);
 
             Console.SetIn(new StringReader("0,6,10"));

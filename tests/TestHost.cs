@@ -39,6 +39,7 @@ namespace RhinoPersonObject.Tests
             {
                 type.TypeInitializer?.Invoke(null, null);
             }
+            typeof(CreatePersonCommand).GetField("cachedDict", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             RhinoPersonObjectPlugin.licenseType = null;
             return RhinoDoc.New();
         }
@@ -166,9 +167,15 @@ namespace RhinoPersonObject.Tests
                 }
                 figure.Add(new BoundingBox(center - new Vector3d(0.2, 0.2, 0.2), center + new Vector3d(0.2, 0.2, 0.2)).ToBrep(), attributes);
             }
+            Store(figure);
+        }
+
+        /// <summary>Stores the data as the figure's Serialized row.</summary>
+        internal static void Store(object data)
+        {
             using (var stream = new MemoryStream())
             {
-                new BinaryFormatter().Serialize(stream, figure);
+                new BinaryFormatter().Serialize(stream, data);
                 TestHost.Sql("DELETE FROM \"Serialized\" WHERE \"Plugin\" = @plugin", ("plugin", "RhinoPersonObject"));
                 TestHost.Sql("INSERT INTO \"Serialized\" (\"Plugin\", \"Name\", \"Data\") VALUES (@plugin, @name, @data)",
                     ("plugin", "RhinoPersonObject"), ("name", "Dude"), ("data", stream.ToArray()));
