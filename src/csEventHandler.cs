@@ -453,8 +453,8 @@ namespace RhinoPersonObject
 
         /// <summary>
         /// Clears every per-command flag and unhooks onAdd when any command ends, so a guard set for
-        /// one command does not leak into the next. It runs after the command's replace and transform events, which
-        /// is why those events can still see the flags.
+        /// one command does not leak into the next. It runs after the command's replace and
+        /// transform events, which is why those events can still see the flags.
         /// </summary>
         internal static void onEndCommand(object sender, CommandEventArgs e)
         {

@@ -107,18 +107,16 @@ namespace RhinoPersonObject.Tests
             Figure.Store();
             int group = Figure.Place(Point3d.Origin);
             OpenMenu();
+            string[] leftLeg = { "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot" };
 
-            AssertSwing(group, "leftKnee", "0,6,10", Transform.Rotation(Math.PI / 2, Vector3d.XAxis, new Point3d(0, 1, 10)),
-                "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot");
+            AssertSwing(group, "leftKnee", "0,6,10", Transform.Rotation(Math.PI / 2, Vector3d.XAxis, new Point3d(0, 1, 10)), leftLeg);
             csEventHandler.xFlag = true;
             AssertSwing(group, "rightKnee", "5,-1,10", Transform.Rotation(-Math.PI / 2, Vector3d.YAxis, new Point3d(0, -1, 10)),
                 "rightQuad", "rightKnee", "rightKaval", "rightLegAnkle", "rightFoot");
             var hip = new Point3d(0, 1, 10);
-            AssertSwing(group, "leftKnee", Typed(hip + 5 * new Vector3d(Math.Sqrt(0.5), Math.Sqrt(0.5), 0)), Transform.Rotation(-Math.PI / 4, Vector3d.ZAxis, hip),
-                "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot");
+            AssertSwing(group, "leftKnee", Typed(hip + 5 * new Vector3d(Math.Sqrt(0.5), Math.Sqrt(0.5), 0)), Transform.Rotation(-Math.PI / 4, Vector3d.ZAxis, hip), leftLeg);
             csEventHandler.xFlag = false;
-            AssertSwing(group, "leftKnee", "0,6,10", Transform.Rotation(Math.PI / 4, Vector3d.ZAxis, hip),
-                "leftQuad", "leftKnee", "leftKaval", "leftLegAnkle", "leftFoot");
+            AssertSwing(group, "leftKnee", "0,6,10", Transform.Rotation(Math.PI / 4, Vector3d.ZAxis, hip), leftLeg);
             Assert.Single(((Delegate)typeof(GetPoint).GetField("DynamicDraw", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(csEventHandler.gp)).GetInvocationList());
             AssertSwing(group, "leftKnee", "", Transform.Identity);
 
