@@ -2,7 +2,7 @@ namespace RhinoPersonObject
 {
     using System;
     
-    public partial class Projects
+    public partial class Project
     {
         public int ID { get; set; }
         public string Name { get; set; }
@@ -11,6 +11,9 @@ namespace RhinoPersonObject
         public Nullable<double> Length { get; set; }
         public Nullable<double> Beam { get; set; }
         public Nullable<double> Draught { get; set; }
+        /// <summary>
+        /// Count fields are nullable, so a missing value stays distinct from zero.
+        /// </summary>
         public Nullable<int> Mastori { get; set; }
         public Nullable<int> BlockCount { get; set; }
         public Nullable<int> FrameSpacing { get; set; }
@@ -19,15 +22,12 @@ namespace RhinoPersonObject
         public string HullType { get; set; }
         public Nullable<int> MaxPassengers { get; set; }
         public Nullable<int> MaxCrew { get; set; }
+        /// <summary>
+        /// HullMaterialID and SSMaterialID hold material IDs as plain numbers; no navigation
+        /// property links them here.
+        /// </summary>
         public Nullable<int> HullMaterialID { get; set; }
         public Nullable<int> SSMaterialID { get; set; }
         public string UiName { get; set; }
-        /// <summary>
-        /// All four are nullable, so a project can leave any of them empty.
-        /// </summary>
-        public Nullable<int> Material_ID { get; set; }
-        public Nullable<int> Material1_ID { get; set; }
-        public Nullable<int> Material_ID1 { get; set; }
-        public Nullable<int> Material_ID2 { get; set; }
     }
 }
