@@ -189,39 +189,38 @@ namespace RhinoPersonObject
             // VectorAngle returns radians in the range 0 to pi. Vectors run from the knee up
             // toward the hip joint, so an upright thigh gives 0.
             double radLeftFoot = Vector3d.VectorAngle(leftFootvector, globalZAxis);
-            csEventHandler.leftLegJointToFootRadiant = radLeftFoot;
+            csEventHandler.leftLegJointToFootRadian = radLeftFoot;
 
             Vector3d rightFootvector = rightLegJoint - rightKnee;
             double radRightFoot = Vector3d.VectorAngle(rightFootvector, globalZAxis);
-            csEventHandler.rightLegjointTofootRadiant = radRightFoot;
+            csEventHandler.rightLegJointToFootRadian = radRightFoot;
 
             Vector3d leftKneetofooteVect = leftKnee - leftFloorPoint;
             Vector3d leftLegVectortoFoot = leftKnee - leftLegJoint;
             // Angle at the knee between the knee-to-floor and knee-to-hip directions. Both vectors
             // start from the knee, so a straight leg gives pi.
             double radLeftKneetoFoot = Vector3d.VectorAngle(leftKneetofooteVect, leftLegVectortoFoot);
-            csEventHandler.leftKneeTofootRadiant = radLeftKneetoFoot;
+            csEventHandler.leftKneeToFootRadian = radLeftKneetoFoot;
 
             Vector3d rightKneetofooteVect = rightKnee - rightFloorPoint;
             Vector3d rightLegVectortoFoot = rightKnee - rightLegJoint;
             double radRightKneetoFoot = Vector3d.VectorAngle(rightKneetofooteVect, rightLegVectortoFoot);
-            csEventHandler.rightKneeTofootRadiant = radRightKneetoFoot;
+            csEventHandler.rightKneeToFootRadian = radRightKneetoFoot;
 
             // Shin direction is taken from ankle to knee, so an upright shin gives 0 against the Z
             // axis.
             Vector3d leftKneetofooteVectz = leftKnee - leftAnkle;
             double radLeftKneetoFootZ = Vector3d.VectorAngle(leftKneetofooteVectz, globalZAxis);
-            csEventHandler.leftKneeToFootRadiantZ = radLeftKneetoFootZ;
+            csEventHandler.leftKneeToFootRadianZ = radLeftKneetoFootZ;
 
             Vector3d rightKneetofooteVectz = rightKnee - rightAnkle;
             double radRightKneetoFootZ = Vector3d.VectorAngle(rightKneetofooteVectz, globalZAxis);
-            csEventHandler.rightKneeToFootRadiantZ = radRightKneetoFootZ;
+            csEventHandler.rightKneeToFootRadianZ = radRightKneetoFootZ;
 
             // Translate the objects so that the midpoint between the floor points is moved to the selected point
-            Point3d referencePoint2 = pointMidfloorLeftRight;
             // A pure translation: the figure keeps the stored orientation and scale, and only the
             // floor midpoint is moved onto p1.
-            Vector3d translationVector = p1 - referencePoint2;
+            Vector3d translationVector = p1 - pointMidfloorLeftRight;
             Transform transform = Transform.Translation(translationVector);
 
 

@@ -39,12 +39,12 @@ namespace RhinoPersonObject
         internal static int groupId;
         internal static double angle = 0.0;
 
-        internal static double leftLegJointToFootRadiant;
-        internal static double rightLegjointTofootRadiant;
-        internal static double leftKneeTofootRadiant;
-        internal static double rightKneeTofootRadiant;
-        internal static double leftKneeToFootRadiantZ;
-        internal static double rightKneeToFootRadiantZ;
+        internal static double leftLegJointToFootRadian;
+        internal static double rightLegJointToFootRadian;
+        internal static double leftKneeToFootRadian;
+        internal static double rightKneeToFootRadian;
+        internal static double leftKneeToFootRadianZ;
+        internal static double rightKneeToFootRadianZ;
 
         internal static double BodyToLeftLegGlobal;
         internal static double BodyToRightLegGlobal;
@@ -132,12 +132,12 @@ namespace RhinoPersonObject
             // it belongs to. If e.Objects is empty, FirstOrDefault returns null and reading .Id
             // throws.
             Guid guid = e.Objects.FirstOrDefault().Id;
-            RhinoObject rhinoObjc = RhinoDoc.ActiveDoc.Objects.Find(guid);
-            if (rhinoObjc.Attributes.GetUserString("allBody") == "true") { }
+            RhinoObject firstObject = RhinoDoc.ActiveDoc.Objects.Find(guid);
+            if (firstObject.Attributes.GetUserString("allBody") == "true") { }
             else { return; }
             // Takes the first group of the object. The dictgeom cache is keyed by that group id,
             // so an allBody object with no groups throws here.
-            int groupId = rhinoObjc.Attributes.GetGroupList()[0];
+            int groupId = firstObject.Attributes.GetGroupList()[0];
             string stringX = "";
             string stringY = "";
             string stringZ = "";
@@ -195,22 +195,22 @@ namespace RhinoPersonObject
                 zValueZ = zvalues[2];
             }
             catch { }
-            Vector3d xaxishe = new Vector3d(xValueX, xValueY, xValueZ);
-            Vector3d yaxishe = new Vector3d(yValueX, yValueY, yValueZ);
-            Vector3d zaxishe = new Vector3d(zValueX, zValueY, zValueZ);
+            Vector3d xAxis = new Vector3d(xValueX, xValueY, xValueZ);
+            Vector3d yAxis = new Vector3d(yValueX, yValueY, yValueZ);
+            Vector3d zAxis = new Vector3d(zValueX, zValueY, zValueZ);
 
 
             // Columns of the transform's upper-left 3x3 block, meaning the images of the world X,
             // Y and Z unit vectors. Translation (M03..M23) is left out, so axes only turn and
             // never shift.
-            Vector3d newxaxishe = new Vector3d(e.Transform.M00, e.Transform.M10, e.Transform.M20);
-            Vector3d newyaxishe = new Vector3d(e.Transform.M01, e.Transform.M11, e.Transform.M21);
-            Vector3d newzaxishe = new Vector3d(e.Transform.M02, e.Transform.M12, e.Transform.M22);
+            Vector3d rotationX = new Vector3d(e.Transform.M00, e.Transform.M10, e.Transform.M20);
+            Vector3d rotationY = new Vector3d(e.Transform.M01, e.Transform.M11, e.Transform.M21);
+            Vector3d rotationZ = new Vector3d(e.Transform.M02, e.Transform.M12, e.Transform.M22);
 
             // Transform the original vectors
-            xaxishe = TransformVector(xaxishe, newxaxishe, newyaxishe, newzaxishe);
-            yaxishe = TransformVector(yaxishe, newxaxishe, newyaxishe, newzaxishe);
-            zaxishe = TransformVector(zaxishe, newxaxishe, newyaxishe, newzaxishe);
+            xAxis = TransformVector(xAxis, rotationX, rotationY, rotationZ);
+            yAxis = TransformVector(yAxis, rotationX, rotationY, rotationZ);
+            zAxis = TransformVector(zAxis, rotationX, rotationY, rotationZ);
 
             //Stores new output values in userString
             foreach (RhinoObject obj in e.Objects)
@@ -218,9 +218,9 @@ namespace RhinoPersonObject
                 // Attributes are changed on a duplicate and handed back through ModifyAttributes,
                 // since the document keeps its own copy. The final true leaves selection as it is.
                 ObjectAttributes rotatedAttributes = obj.Attributes.Duplicate();
-                rotatedAttributes.SetUserString("xAxis", $"{xaxishe.X};{xaxishe.Y};{xaxishe.Z}");
-                rotatedAttributes.SetUserString("yAxis", $"{yaxishe.X};{yaxishe.Y};{yaxishe.Z}");
-                rotatedAttributes.SetUserString("zAxis", $"{zaxishe.X};{zaxishe.Y};{zaxishe.Z}");
+                rotatedAttributes.SetUserString("xAxis", $"{xAxis.X};{xAxis.Y};{xAxis.Z}");
+                rotatedAttributes.SetUserString("yAxis", $"{yAxis.X};{yAxis.Y};{yAxis.Z}");
+                rotatedAttributes.SetUserString("zAxis", $"{zAxis.X};{zAxis.Y};{zAxis.Z}");
                 RhinoDoc.ActiveDoc.Objects.ModifyAttributes(obj, rotatedAttributes, true);
             }
 
@@ -228,10 +228,10 @@ namespace RhinoPersonObject
             {
                 // The cached entries are duplicated before they are transformed, so the old list's
                 // geometry is never changed in place and the replaced list is left as it was.
-                List<Tuple<GeometryBase, ObjectAttributes>> tuple = geomAndAttributes.Select(value => Tuple.Create(value.Item1.Duplicate(), value.Item2.Duplicate())).ToList();
+                List<Tuple<GeometryBase, ObjectAttributes>> duplicatedGeomAndAttributes = geomAndAttributes.Select(value => Tuple.Create(value.Item1.Duplicate(), value.Item2.Duplicate())).ToList();
 
-                List<Tuple<GeometryBase, ObjectAttributes>> rotatedAttributes = new List<Tuple<GeometryBase, ObjectAttributes>>();
-                foreach (var item in tuple)
+                List<Tuple<GeometryBase, ObjectAttributes>> rotatedGeomAndAttributes = new List<Tuple<GeometryBase, ObjectAttributes>>();
+                foreach (var item in duplicatedGeomAndAttributes)
                 {
                     GeometryBase geometry = item.Item1;
                     ObjectAttributes attributes = item.Item2;
@@ -240,13 +240,13 @@ namespace RhinoPersonObject
                     // vectors above.
                     geometry.Transform(e.Transform);
 
-                    attributes.SetUserString("xAxis", $"{xaxishe.X};{xaxishe.Y};{xaxishe.Z}");
-                    attributes.SetUserString("yAxis", $"{yaxishe.X};{yaxishe.Y};{yaxishe.Z}");
-                    attributes.SetUserString("zAxis", $"{zaxishe.X};{zaxishe.Y};{zaxishe.Z}");
+                    attributes.SetUserString("xAxis", $"{xAxis.X};{xAxis.Y};{xAxis.Z}");
+                    attributes.SetUserString("yAxis", $"{yAxis.X};{yAxis.Y};{yAxis.Z}");
+                    attributes.SetUserString("zAxis", $"{zAxis.X};{zAxis.Y};{zAxis.Z}");
 
-                    rotatedAttributes.Add(Tuple.Create(geometry, attributes));
+                    rotatedGeomAndAttributes.Add(Tuple.Create(geometry, attributes));
                 }
-                dictgeom[groupId] = rotatedAttributes;
+                dictgeom[groupId] = rotatedGeomAndAttributes;
             }
         }
 
@@ -262,7 +262,6 @@ namespace RhinoPersonObject
             {
                 RhinoObject oldObj = e.OldRhinoObject;
                 RhinoObject newObj = e.NewRhinoObject;
-                ObjectAttributes existingAttributes = e.OldRhinoObject.Attributes;
 
                 if (oldObj == null || newObj == null) return;
                 // -1 stands for "no group". Objects outside a group are ignored.
@@ -285,10 +284,10 @@ namespace RhinoPersonObject
 
                 if (dictgeom.TryGetValue(groupId, out var geomAndAttributes))
                 {
-                    List<Tuple<GeometryBase, ObjectAttributes>> tuple = geomAndAttributes.Select(value => Tuple.Create(value.Item1.Duplicate(), value.Item2.Duplicate())).ToList();
+                    List<Tuple<GeometryBase, ObjectAttributes>> duplicatedGeomAndAttributes = geomAndAttributes.Select(value => Tuple.Create(value.Item1.Duplicate(), value.Item2.Duplicate())).ToList();
 
-                    List<Tuple<GeometryBase, ObjectAttributes>> movedgeomAndAttributes = new List<Tuple<GeometryBase, ObjectAttributes>>();
-                    foreach (var item in tuple)
+                    List<Tuple<GeometryBase, ObjectAttributes>> movedGeomAndAttributes = new List<Tuple<GeometryBase, ObjectAttributes>>();
+                    foreach (var item in duplicatedGeomAndAttributes)
                     {
                         // These items are already duplicates from the line above, so this is a
                         // second copy. The list stored back holds no references to the old cache.
@@ -297,9 +296,9 @@ namespace RhinoPersonObject
 
                         geometry.Transform(transform);
 
-                        movedgeomAndAttributes.Add(Tuple.Create(geometry, attributes));
+                        movedGeomAndAttributes.Add(Tuple.Create(geometry, attributes));
                     }
-                    dictgeom[groupId] = movedgeomAndAttributes;
+                    dictgeom[groupId] = movedGeomAndAttributes;
                     ProcessedGroups.Add(groupId);
                 }
             }
@@ -314,12 +313,6 @@ namespace RhinoPersonObject
                 if (isUndoingAllBody && !isUndoingRotate) { return; }
                 if (isUndoingArmRotate) { return; }
                 RhinoDoc.AddRhinoObject -= onAdd;
-                RhinoObject newRhObj = e.NewRhinoObject;
-                RhinoObject oldRhObj = e.OldRhinoObject;
-                Point3d oldCenter = oldRhObj.Geometry.GetBoundingBox(true).Center;
-                Point3d newCenter = newRhObj.Geometry.GetBoundingBox(true).Center;
-                Vector3d direction = new Vector3d(newCenter - oldCenter);
-                Transform trans = Transform.Translation(direction);
                 // Clears the marker set in onSelect so that only one replacement per selection
                 // gets past the command guard above.
                 onSelectActive = false;
@@ -344,9 +337,7 @@ namespace RhinoPersonObject
                 if (new ObjRef(e.OldRhinoObject.Id).Object().Attributes.GetUserString("interaction") == "false")
                 {
                     var oldObjId = e.OldRhinoObject.Id;
-                    var newObjId = e.NewRhinoObject.Id;
                     GeometryBase oldGeom = e.OldRhinoObject.Geometry;
-                    GeometryBase newGeom = e.NewRhinoObject.Geometry;
 
                     Rhino.DocObjects.ObjectAttributes existingAttributes = e.OldRhinoObject.Attributes.Duplicate();
                     Guid id = RhinoDoc.ActiveDoc.Objects.Add(oldGeom);
@@ -1015,10 +1006,8 @@ namespace RhinoPersonObject
                 // the Unset point makes the circle invalid, and the constraint below is skipped.
                 double radius = location.DistanceTo(rotationLocation);
                 Vector3d vector = rotationLocation - location;
-                Vector3d xAxis = new Vector3d(_xAxis.X, _xAxis.Y, _xAxis.Z);
-                Vector3d yAxis = new Vector3d(_yAxis.X, _yAxis.Y, _yAxis.Z);
-                xzPlane = new Plane(location, vector, xAxis);
-                yzPlane = new Plane(location, vector, yAxis);
+                xzPlane = new Plane(location, vector, _xAxis);
+                yzPlane = new Plane(location, vector, _yAxis);
                 arc = new Circle(xzPlane, rotationLocation, radius);
                 arcYZ = new Circle(yzPlane, rotationLocation, radius);
                 // The guide circles are real document objects, so they are deleted on both the
@@ -1034,7 +1023,7 @@ namespace RhinoPersonObject
                 {
                     axis = _yAxis;
                     color = System.Drawing.Color.Red;
-                    contrainCircle = arc;
+                    constrainCircle = arc;
 
                    
                 }
@@ -1042,7 +1031,7 @@ namespace RhinoPersonObject
                 {
                     axis = _xAxis;
                     color = System.Drawing.Color.Green;
-                    contrainCircle = arcYZ;
+                    constrainCircle = arcYZ;
                 }
                
                 // The static GetPoint is reused by every swing, so the handler is unhooked before
@@ -1050,9 +1039,9 @@ namespace RhinoPersonObject
                 gp.DynamicDraw -= Gp_DynamicDraw;
                 gp.DynamicDraw += Gp_DynamicDraw;
                 gp.SetBasePoint(location, false);
-                if (contrainCircle.IsValid)
+                if (constrainCircle.IsValid)
                 {
-                    gp.Constrain(contrainCircle.ToNurbsCurve(), false);
+                    gp.Constrain(constrainCircle.ToNurbsCurve(), false);
                 }
                
                 // Blocks until the user picks or cancels. angle has been updated by Gp_DynamicDraw
@@ -1123,18 +1112,18 @@ namespace RhinoPersonObject
         }
 
         /// <summary>
-        /// Rotates every listed object by stepAngle radians about yaxis through shoulderLoc. The
+        /// Rotates every listed object by stepAngle radians about yaxis through pivot. The
         /// true argument deletes the source objects, so each one is replaced by a transformed copy.
         /// That raises replace events, which the isProcessing and selection guards handle.
         /// </summary>
-        public static void RotateArmDown(RhinoDoc doc, List<RhinoObject> objects, Point3d shoulderLoc, Vector3d yaxis, double stepAngle)
+        public static void RotateArmDown(RhinoDoc doc, List<RhinoObject> objects, Point3d pivot, Vector3d yaxis, double stepAngle)
         {
-            foreach (var objectGeometry in objects)
+            foreach (var rhinoObject in objects)
             {
-                if (objectGeometry != null)
+                if (rhinoObject != null)
                 {
-                    Transform trans = Transform.Rotation(stepAngle, yaxis, shoulderLoc);
-                    RhinoDoc.ActiveDoc.Objects.Transform(objectGeometry.Id, trans, true);
+                    Transform trans = Transform.Rotation(stepAngle, yaxis, pivot);
+                    RhinoDoc.ActiveDoc.Objects.Transform(rhinoObject.Id, trans, true);
                 }
             }
         }
@@ -1142,7 +1131,7 @@ namespace RhinoPersonObject
         internal static Vector3d axis = Vector3d.Unset;
         internal static Color color = System.Drawing.Color.Red;
 
-        internal static Circle contrainCircle = new Circle();
+        internal static Circle constrainCircle = new Circle();
 
         internal static GetPoint gp = new GetPoint();
 
