@@ -47,10 +47,10 @@ namespace RhinoPersonObject
             PersonSitCommand.onReplaceFlag = true;
 
             Rhino.DocObjects.ObjRef obj_ref;
-            Rhino.Commands.Result dd = Rhino.Input.RhinoGet.GetOneObject("Select Object", false,
+            Rhino.Commands.Result getResult = Rhino.Input.RhinoGet.GetOneObject("Select Object", false,
               Rhino.DocObjects.ObjectType.AnyObject, out obj_ref);
-            if (dd != Rhino.Commands.Result.Success || obj_ref == null)
-                return dd;
+            if (getResult != Rhino.Commands.Result.Success || obj_ref == null)
+                return getResult;
             Rhino.DocObjects.RhinoObject obj = obj_ref.Object();
             if (obj == null)
             {
@@ -67,26 +67,26 @@ namespace RhinoPersonObject
             RhinoObject[] ro = doc.Groups.GroupMembers(groupIndex[0]);
 
             string xP = "", yP = "", zP = "";
-            NameValueCollection attr_nv6;
+            NameValueCollection memberStrings;
             // Every member is scanned, so when several carry axis strings the last member read
             // wins.
             foreach (var item in ro)
             {
-                attr_nv6 = item.Attributes.GetUserStrings();
-                foreach (string key in attr_nv6.AllKeys)
+                memberStrings = item.Attributes.GetUserStrings();
+                foreach (string key in memberStrings.AllKeys)
                 {
                     if (key == "xAxis")
                     {
-                        xP = attr_nv6[key];
+                        xP = memberStrings[key];
                     }
 
                     if (key == "yAxis")
                     {
-                        yP = attr_nv6[key];
+                        yP = memberStrings[key];
                     }
                     if (key == "zAxis")
                     {
-                        zP = attr_nv6[key];
+                        zP = memberStrings[key];
                     }
                 }
             }
@@ -121,7 +121,6 @@ namespace RhinoPersonObject
             Vector3d zP_Person = new Vector3d(0,0,0);
             Vector3d xP_Person = new Vector3d(0, 0, 0);
             Vector3d yP_Person = new Vector3d(0, 0, 0);
-            Vector3d yHumanReal = new Vector3d(yP1, yP2, yP3);
 
             string mySitInfo = null;
             var nextSit = 0;
@@ -184,23 +183,23 @@ namespace RhinoPersonObject
             foreach (var item in ro)
             {
                 //get current x,y,z vector of the person object
-                NameValueCollection attr_nv = item.Attributes.GetUserStrings();
+                NameValueCollection userStrings = item.Attributes.GetUserStrings();
                 //xAxis , yAxis , zAxis
 
-                foreach (string key in attr_nv.AllKeys)
+                foreach (string key in userStrings.AllKeys)
                 {
                     if (key == "xAxis")
                     {
-                        xP = attr_nv[key];
+                        xP = userStrings[key];
                     }
 
                     if (key == "yAxis")
                     {
-                        yP = attr_nv[key];
+                        yP = userStrings[key];
                     }
                     if (key == "zAxis")
                     {
-                        zP = attr_nv[key];
+                        zP = userStrings[key];
                     }
                 }
             }
@@ -354,7 +353,7 @@ namespace RhinoPersonObject
 
             // torsoUp starts as the floor midpoint and is replaced inside the loop by the
             // leg-joint midpoint.
-            Point3d shoulderLoc = Point3d.Unset, shoulderLoc2 = Point3d.Unset, torsoUp = new Point3d((rightFloorPos.X + leftFloorPos.X) / 2, (rightFloorPos.Y + leftFloorPos.Y) / 2, (rightFloorPos.Z + leftFloorPos.Z) / 2);
+            Point3d leftLegJointLoc = Point3d.Unset, rightLegJointLoc = Point3d.Unset, torsoUp = new Point3d((rightFloorPos.X + leftFloorPos.X) / 2, (rightFloorPos.Y + leftFloorPos.Y) / 2, (rightFloorPos.Z + leftFloorPos.Z) / 2);
 
             
             foreach (var item in ro)
@@ -375,7 +374,6 @@ namespace RhinoPersonObject
             double conditionController = centerBodyPos.X;
 
             //Person Sit Animation.
-            bool firstAni = false;
             // Joint positions are re-read before each member moves, so each rotation pivots on
             // where the joints are after the previous ones.
             for (double angle = 0; angle < total; angle += stepAngle)
@@ -386,11 +384,11 @@ namespace RhinoPersonObject
                     {
                         if (item2.Attributes.GetUserString("leftLegJoint") == "true")
                         {
-                            shoulderLoc = item2.Geometry.GetBoundingBox(true).Center;
+                            leftLegJointLoc = item2.Geometry.GetBoundingBox(true).Center;
                         }
                         else if (item2.Attributes.GetUserString("rightLegJoint") == "true")
                         {
-                            shoulderLoc2 = item2.Geometry.GetBoundingBox(true).Center;
+                            rightLegJointLoc = item2.Geometry.GetBoundingBox(true).Center;
                         }
                         else if (item2.Attributes.GetUserString("leftKnee") == "true")
                         {
@@ -414,11 +412,11 @@ namespace RhinoPersonObject
                         }
                         item2.CommitChanges();
                     }
-                    torsoUp = new Point3d((shoulderLoc.X + shoulderLoc2.X) / 2, (shoulderLoc.Y + shoulderLoc2.Y) / 2, (shoulderLoc.Z + shoulderLoc2.Z) / 2);
+                    torsoUp = new Point3d((leftLegJointLoc.X + rightLegJointLoc.X) / 2, (leftLegJointLoc.Y + rightLegJointLoc.Y) / 2, (leftLegJointLoc.Z + rightLegJointLoc.Z) / 2);
 
                     if (nextSit % 2 == 0) //Sit
                     {
-                        NameValueCollection attr_nv3 = item.Attributes.GetUserStrings();
+                        NameValueCollection userStrings = item.Attributes.GetUserStrings();
                         if (item.Attributes.GetUserString("upperRightLeg") == "true")
                         {
                             RotateLeg(doc, item.Id, pRKnee, yHuman, stepAngle);
@@ -435,7 +433,7 @@ namespace RhinoPersonObject
                             RotateLeg(doc, item.Id, pLKnee, yHuman, stepAngle);
                             RotateLeg(doc, item.Id, torsoUp, -yHuman, stepAngle);
                         }
-                        if (attr_nv3.AllKeys.Contains("sitInfo"))
+                        if (userStrings.AllKeys.Contains("sitInfo"))
                         {
                             // Writes the current, not yet incremented, count while animating; the
                             // final count is written after the loop.
@@ -445,7 +443,7 @@ namespace RhinoPersonObject
                     }
                     else
                     {
-                        NameValueCollection attr_nv4 = item.Attributes.GetUserStrings();
+                        NameValueCollection userStrings = item.Attributes.GetUserStrings();
                         if (item.Attributes.GetUserString("upperRightLeg") == "true")
                         {
                             RotateLeg(doc, item.Id, pRKnee, -yHuman, stepAngle);
@@ -462,7 +460,7 @@ namespace RhinoPersonObject
                             RotateLeg(doc, item.Id, torsoUp, yHuman, stepAngle);
                             RotateLeg(doc, item.Id, pLKnee, -yHuman, stepAngle);
                         }
-                        if (attr_nv4.AllKeys.Contains("sitInfo"))
+                        if (userStrings.AllKeys.Contains("sitInfo"))
                         {
                             item.Attributes.SetUserString("sitInfo", nextSit.ToString());
                             item.CommitChanges();
@@ -477,8 +475,7 @@ namespace RhinoPersonObject
                 //refresh current objects in ro array after replacing
                 for (int i = 0; i < ro.Count(); i++)
                 {
-                    var tempGD = ro[i].Id;
-                    ro[i] = new ObjRef(tempGD).Object();
+                    ro[i] = new ObjRef(ro[i].Id).Object();
                 }
                 doc.Views.Redraw();
             }
@@ -498,10 +495,10 @@ namespace RhinoPersonObject
         /// Turns one object by stepAngle radians about the axis through the given point and
         /// replaces the original.
         /// </summary>
-        private void RotateLeg(RhinoDoc doc, Guid id, Point3d shoulderLoc,
+        private void RotateLeg(RhinoDoc doc, Guid id, Point3d pivot,
         Vector3d yaxis, double stepAngle)
         {
-            Transform xform = Rhino.Geometry.Transform.Rotation(stepAngle, yaxis, shoulderLoc);
+            Transform xform = Rhino.Geometry.Transform.Rotation(stepAngle, yaxis, pivot);
             doc.Objects.Transform(id, xform, true);
         }
 
