@@ -16,7 +16,7 @@ namespace RhinoPersonObject
         private float scale = 0.1f;
         private float rot = 0.0f;
         private const float scaleIncrement = 0.1f;
-        private const float rotcof = 18;
+        private const float rotationIncrement = 18;
         private int size = 194;
         
         private Drawable drawable;
@@ -37,7 +37,7 @@ namespace RhinoPersonObject
             };
 
             timer.Start();
-            timer.Elapsed += Send;
+            timer.Elapsed += Timer_Elapsed;
 
             drawable = new Drawable { Size = new Size(size, size) };
 
@@ -124,8 +124,8 @@ namespace RhinoPersonObject
             float dy = mousePosition.Y - center.Y;
 
             // Eğer vektörün uzunluğu dairenin yarıçapından büyükse, mouse sektör dışındadır
-            double distanceSquared = Math.Sqrt(dx * dx + dy * dy);
-            if (distanceSquared < 5 || distanceSquared > 90)
+            double distance = Math.Sqrt(dx * dx + dy * dy);
+            if (distance < 5 || distance > 90)
                 return -1;
 
             // Mouse'un bulunduğu sektörü tespit et
@@ -146,12 +146,12 @@ namespace RhinoPersonObject
             }
         }
 
-        private void Send(object sender, System.Timers.ElapsedEventArgs e)
+        private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
             Application.Instance.Invoke(() =>
             {
                 scale += scaleIncrement;
-                rot -= rotcof;
+                rot -= rotationIncrement;
                 if (rot <= -180)
                 {
                     rot = 0;
@@ -229,12 +229,12 @@ namespace RhinoPersonObject
             }
         }
 
-        private void DrawSector(Graphics graphics, Brush color, int sectorIndex)
+        private void DrawSector(Graphics graphics, Brush brush, int sectorIndex)
         {
             float startAngle = sectorIndex * (360f / sectorCount);
             float sweepAngle = 360f / sectorCount;
 
-            graphics.FillPie(color, 10, 10, 180, 180, startAngle, sweepAngle);
+            graphics.FillPie(brush, 10, 10, 180, 180, startAngle, sweepAngle);
 
         }
 
